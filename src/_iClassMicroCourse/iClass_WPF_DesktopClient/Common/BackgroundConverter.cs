@@ -1,0 +1,26 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using System.Windows.Media;
+
+namespace MicroCourse.Common
+{
+    /// <summary>  
+    /// Define Value Converter.  int convert to background color
+    /// </summary>  
+    [ValueConversion(typeof(int), typeof(Brush))]
+    public partial class BackgroundConverter : IValueConverter
+    {
+        public System.Object Convert(System.Object value, Type targetType, System.Object parameter, CultureInfo culture)
+        {
+            if (value != null)
+            {
+                if ((int)value % 2 == 1)
+                {
+                    return new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FAFAFA"));
+                }
+            }
+            return Brushes.White;
+        }
+    }
+}
