@@ -59,3 +59,11 @@ public enum CollectionAccessType
 
     UpdatedContent = ModifyExistingContent | 4
 }
+
+/// <summary>
+/// Indicates that the value of the marked element could never be <c>null</c>.
+/// </summary>
+[AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Delegate | AttributeTargets.Field)]
+public sealed class NotNullAttribute : Attribute
+{
+}

@@ -971,6 +971,11 @@ namespace MicroCourse.Service
             }, TaskCreationOptions.LongRunning);
         }
 
+        public void StopUpload()
+        {
+            _isStopUpload = true;
+        }
+
         public event Action<bool> UploadStatusChanged;
 
         public void SetAutoShutdown(bool isAutoShutdown)

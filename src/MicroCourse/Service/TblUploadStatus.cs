@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using PC.Framework.Core.DataAccess;
 
 namespace MicroCourse.Service
 {

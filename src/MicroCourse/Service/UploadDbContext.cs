@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using PC.Framework.Core.DataAccess;
 using MicroCourse.Service;
 using Microsoft.EntityFrameworkCore;
 

@@ -22,5 +22,10 @@ namespace MicroCourse.Common
             }
             return Brushes.White;
         }
+
+        public System.Object ConvertBack(System.Object value, Type targetType, System.Object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
     }
 }
