@@ -19,9 +19,15 @@ namespace MicroCourse
 
         private IMicroCourseUpload _microCourseUploadMgr;
 
+        /// <summary>
+        /// 微课上传
+        /// </summary>
+        public IMicroCourseUpload MicroCourseUpload => _microCourseUploadMgr;
+
         public override async Task StartWorkAsync(WorkParam param)
         {
             _microCourseUploadMgr=new MicroCourseUploadMgr();
+            _microCourseUploadMgr.UploadStatusChanged += UploadStatusChanged;
 
             FrameworkCore.Instance.FrameworkMessageChanged += FrameworkMessageChanged;
 

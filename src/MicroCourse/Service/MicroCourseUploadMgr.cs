@@ -503,6 +503,7 @@ namespace MicroCourse.Service
                         DoUploadAbnormalOrComplete();
                         return;
                     }
+                    this.OpenUploadWindow();
                 }
 
                 this.StartUpload(_processModelList);
@@ -568,6 +569,11 @@ namespace MicroCourse.Service
                         {
                             Singleton<MicroCourseLog>.Instance.Debug("**********************************UploadTaskCompleted:: 所有视频已上传完成.**********************************");
                             this.DoUploadAbnormalOrComplete();
+                            if (_isAutoShutdown)
+                            {
+                                Singleton<MicroCourseLog>.Instance.Debug("UploadTaskCompleted:: 60秒后自动关机.");
+                                System.Diagnostics.Process.Start("shutdown", "-s -t 60");
+                            }
                         }
                     }
                 }
@@ -716,6 +722,7 @@ namespace MicroCourse.Service
             {
                 var processCount = _processModelList.Count;
                 this.DeleteConf();
+                UploadStatusChanged?.Invoke(true);
             }
             catch (Exception ex)
             {
@@ -733,7 +740,7 @@ namespace MicroCourse.Service
             {
                 //只要处理过上传任务，就移除微课配置文件.
                 this.DeleteConf();
-
+                UploadStatusChanged?.Invoke(false);
             }
             catch (Exception ex)
             {
@@ -953,6 +960,12 @@ namespace MicroCourse.Service
 
                     this.CreateSelectModelOrCachedProcessModel();
 
+                    //手动检查时，由用户在窗体中选择要上传的视频
+                    if (isShowUI && _selectModelList.Count > 0)
+                    {
+                        this.OpenUploadWindow();
+                        return;
+                    }
                     this.ConfirmUpload();
 
 
@@ -985,6 +998,21 @@ namespace MicroCourse.Service
 
         public void OpenUploadWindow()
         {
+            FrameworkGlobal.Instance.MainDispatcher.Invoke(() =>
+            {
+                if (_mainWindow == null)
+                {
+                    _mainWindow = new MainWindow
+                    {
+                        SelectModelList = _selectModelList,
+                        ProcessModelList = _processModelList,
+                        CachedProcessModelList = _cachedProcessModelList
+                    };
+                    _mainWindow.StartUpload += this.StartUpload;
+                    _mainWindow.CloseProcessWindow += () => _mainWindow = null;
+                }
+                _mainWindow.Show();
+            });
         }
 
         #endregion
@@ -1072,6 +1100,7 @@ namespace MicroCourse.Service
                 }
 
                 _processModelList.AddRange(_selectModelList);
+                _selectModelList.Clear();
             }
 
             if (_cachedProcessModelList != null && _cachedProcessModelList.Count > 0)

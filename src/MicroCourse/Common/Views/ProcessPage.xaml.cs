@@ -31,6 +31,7 @@ namespace MicroCourse.Common
         private void BtnAutoClose_OnClick(object sender, RoutedEventArgs e)
         {
             var plugin = FrameworkGlobal.Instance.Plugs.FirstOrDefault(x => x.PlugInfo.ID == PluginsDefine.Plug_PC_MicroCourse.Key);
+            (plugin as MicroCoursePlug)?.MicroCourseUpload?.SetAutoShutdown(BtnAutoClose.IsChecked);
         }
     }
 }
