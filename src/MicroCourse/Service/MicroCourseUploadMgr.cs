@@ -224,8 +224,14 @@ namespace MicroCourse.Service
                 Singleton<MicroCourseLog>.Instance.Debug("SaveOrUpdateResource:: 接口返回参数：\r\n" + resultStr);
 
                 ReturnResponse returnRequest = JsonConvert.DeserializeObject<ReturnResponse>(resultStr);
-                data = returnRequest.Data;
-                return DoJwtInvalid("SaveOrUpdateResource", httpClient, url, byteContent, ref returnRequest);
+
+                var isDo = DoJwtInvalid("SaveOrUpdateResource", httpClient, url, byteContent, ref returnRequest);
+                if (isDo)
+                {
+                    data = returnRequest.Data;
+                }
+
+                return isDo;
             }
             catch (Exception ex)
             {
