@@ -30,7 +30,7 @@ namespace MicroCourse.Tests
         [InlineData("/res-file/uploadResume/tch/tchVideo", "UploadChunked:: 接口调用失败")]
         public void RefusedCall_EndsTheUploadAndKeepsTheRow(string refusedPath, string loggedRefusal)
         {
-            var video = WriteVideo("video.mp4", 1500_000);
+            var video = WriteVideo("video.mp4", 1_500_000);
             var md5 = Md5(video);
             WriteDataJson("publish-5", "teacher-5", (video, 20));
             Server.Answering += (request, answer) =>

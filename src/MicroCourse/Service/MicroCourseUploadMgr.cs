@@ -747,6 +747,7 @@ namespace MicroCourse.Service
                 //只要处理过上传任务，就移除微课配置文件.
                 this.DeleteConf();
                 UploadStatusChanged?.Invoke(false);
+
             }
             catch (Exception ex)
             {
