@@ -42,8 +42,9 @@ namespace MicroCourse.Tests
                 }
             };
 
-            StartPlug();
+            var plug = StartPlug();
             WaitUntil(() => CountLogged(loggedRefusal) == 1);
+            WaitUntil(() => plug.GetRunningInfo().ExtInfo == "False");
 
             Assert.False(Server.IsWhole(md5));
             Assert.Empty(Server.Resources);

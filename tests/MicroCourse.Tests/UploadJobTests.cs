@@ -71,19 +71,19 @@ namespace MicroCourse.Tests
 
             plug = StartPlug();
             WaitUntil(() => CountLogged("StartUpload:: 停止下载") == 1);
+            WaitUntil(() => plug.GetRunningInfo().ExtInfo == "False");
 
             Assert.Equal(MB, Server.StoredSize(md5));
             Assert.True(File.Exists(video));
             Assert.Equal(1, DbRows());
 
             Send("Tick");
-            WaitUntil(() => plug.GetRunningInfo().ExtInfo == "False");
+            WaitUntil(() => DbRows() == 0 && plug.GetRunningInfo().ExtInfo == "False");
 
             Assert.Equal(new long[] { 0, MB, 2 * MB, 3 * MB }, chunkStarts);
             Assert.True(Server.IsWhole(md5));
             Assert.Single(Server.MiniCourse("publish-2"));
             Assert.False(File.Exists(video));
-            Assert.Equal(0, DbRows());
         }
 
         [Fact]

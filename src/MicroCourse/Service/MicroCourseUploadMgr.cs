@@ -603,6 +603,7 @@ namespace MicroCourse.Service
                 //判断身份，userId发生变化后，重新获取Jwt
                 if (!CheckToken(item.UserId))
                 {
+                    DoUploadAbnormalOrComplete();
                     return;
                 }
                 //取得已经上传了的大小
@@ -641,6 +642,7 @@ namespace MicroCourse.Service
                     if (_isStopUpload)
                     {
                         Singleton<MicroCourseLog>.Instance.Debug("StartUpload:: 停止下载");
+                        DoUploadAbnormalOrComplete();
                         return;
                     }
                     //开始位置
