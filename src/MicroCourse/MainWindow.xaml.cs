@@ -137,6 +137,7 @@ namespace MicroCourse
                     }
                     else
                     {
+                        CloseProcessWindow?.Invoke();
                         SelectModelList?.Clear();
                     }
                 }
