@@ -2,8 +2,10 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using MicroCourse.Service;
 using Microsoft.AspNetCore.Http;
+using PC.Framework.Core;
 using Xunit;
 
 namespace MicroCourse.Tests
@@ -66,12 +68,15 @@ namespace MicroCourse.Tests
                 {
                     Send("End");
                     WaitUntil(() => (bool)stopField.GetValue(plug.MicroCourseUpload));
+                    //上传中的Tick被跳过，不清除停止标记
+                    Send("Tick");
+                    WaitUntil(() => CountLogged("避免重复处理") == 1);
                 }
             };
 
             plug = StartPlug();
             WaitUntil(() => CountLogged("StartUpload:: 停止下载") == 1);
-            WaitUntil(() => plug.GetRunningInfo().ExtInfo == "False");
+            WaitUntil(() => plug.GetRunningInfo().ExtInfo == "False" && !plug.MicroCourseUpload.IsUploading);
 
             Assert.Equal(MB, Server.StoredSize(md5));
             Assert.True(File.Exists(video));
@@ -84,6 +89,34 @@ namespace MicroCourse.Tests
             Assert.True(Server.IsWhole(md5));
             Assert.Single(Server.MiniCourse("publish-2"));
             Assert.False(File.Exists(video));
+        }
+
+        [Fact]
+        public void TickDuringTheUpload_IsSkippedAndTheUploadCompletes()
+        {
+            var video = WriteVideo("long.mp4", 2 * MB + 500_000);
+            var md5 = Md5(video);
+            WriteDataJson("publish-4", "teacher-4", (video, 45));
+            var chunks = 0;
+            Server.Answering += (request, answer) =>
+            {
+                if (request.Path.Value.EndsWith("tchVideo") && Interlocked.Increment(ref chunks) == 1)
+                {
+                    Send("Tick");
+                    //跳过时记“避免重复处理”，否则第二次检查会再读数据库
+                    WaitUntil(() => CountLogged("避免重复处理") + CountLogged("GetDbData::") == 2);
+                }
+            };
+
+            var plug = StartPlug();
+            WaitUntil(() => CountLogged("避免重复处理") + CountLogged("GetDbData::") == 2);
+            WaitUntil(() => DbRows() == 0 && plug.GetRunningInfo().ExtInfo == "False" && !plug.MicroCourseUpload.IsUploading);
+
+            Assert.Equal(1, CountLogged("避免重复处理"));
+            Assert.Empty(FrameworkCore.Instance.ReportedExceptions);
+            Assert.Equal(3, chunks);
+            Assert.True(Server.IsWhole(md5));
+            Assert.Single(Server.MiniCourse("publish-4"));
         }
 
         [Fact]

@@ -36,6 +36,7 @@ namespace MicroCourse.Service
         private readonly List<MicroCourseViewModel> _cachedProcessModelList;
         private bool _isAutoShutdown;
         private bool _isStopUpload;
+        private Task _uploadTask;
 
         #region user32.dll 的操作
         [DllImport("user32.dll", EntryPoint = "FindWindow", CharSet = CharSet.Auto)]
@@ -526,7 +527,8 @@ namespace MicroCourse.Service
         #region 执行上传
         private void StartUpload(List<MicroCourseViewModel> microCourseViewModelList)
         {
-            Task.Factory.StartNew(() =>
+            _isRuning = true;
+            _uploadTask = Task.Factory.StartNew(() =>
             {
                 try
                 {
@@ -588,6 +590,10 @@ namespace MicroCourse.Service
                     this.DoUploadAbnormalOrComplete();
                     Singleton<MicroCourseLog>.Instance.Error("StartUpload:: 开始上传失败: " + ex);
                     FrameworkCore.Instance.ReportException(this, new MicroCourseException(MicroCourseExceptionType.StartUploadException, ex));
+                }
+                finally
+                {
+                    _isRuning = false;
                 }
 
             }, TaskCreationOptions.LongRunning);
@@ -918,16 +924,15 @@ namespace MicroCourse.Service
         {
             Task.Factory.StartNew(() =>
             {
+                Singleton<MicroCourseLog>.Instance.Debug("CheckMicroCourse:: 触发微课上传入口.");
+                if (_isRuning)
+                {
+                    Singleton<MicroCourseLog>.Instance.Debug("CheckMicroCourse:: 微课上传正在处理中，避免重复处理.");
+                    return;
+                }
+                _isRuning = true;
                 try
                 {
-                    Singleton<MicroCourseLog>.Instance.Debug("CheckMicroCourse:: 触发微课上传入口.");
-                    if (_isRuning)
-                    {
-                        Singleton<MicroCourseLog>.Instance.Debug("CheckMicroCourse:: 微课上传正在处理中，避免重复处理.");
-                        return;
-                    }
-                    _isRuning = true;
-
                     //程序刚运行的时候需要初始化数据
                     this.InitData();
 
@@ -988,6 +993,8 @@ namespace MicroCourse.Service
                 finally
                 {
                     _isStopUpload = false;
+                    //上传在后台任务中执行，等它结束后才允许下一次检查
+                    _uploadTask?.Wait();
                     _isRuning = false;
                 }
             }, TaskCreationOptions.LongRunning);
