@@ -53,6 +53,34 @@ namespace MicroCourse.Tests
         }
 
         [Fact]
+        public void RefusedAddMiniCourse_KeepsTheVideoAndTheRow_AndTheNextTickAddsIt()
+        {
+            var video = WriteVideo("video.mp4", 500_000);
+            WriteDataJson("publish-6", "teacher-6", (video, 20));
+            var refused = 0;
+            Server.Answering += (request, answer) =>
+            {
+                if (request.Path.Value.EndsWith("addMiniCourse") && Interlocked.Increment(ref refused) == 1)
+                {
+                    answer["errcode"] = 1;
+                    answer["errmsg"] = "refused";
+                }
+            };
+
+            var plug = StartPlug();
+            WaitUntil(() => CountLogged("AddMiniCourse:: 接口调用失败") == 1);
+            WaitUntil(() => plug.GetRunningInfo().ExtInfo == "False" && !plug.MicroCourseUpload.IsUploading);
+
+            Assert.True(File.Exists(video));
+            Assert.Equal(1, DbRows());
+
+            //文件已在服务器上：再次保存资源并添加到微课，状态回到False
+            Send("Tick");
+            WaitUntil(() => DbRows() == 0 && plug.GetRunningInfo().ExtInfo == "False" && !plug.MicroCourseUpload.IsUploading);
+            Assert.Equal(2, refused);
+        }
+
+        [Fact]
         public async Task StopAndRepair_FollowRunningInfo_AndATickAfterStopDoesNothing()
         {
             var plug = StartPlug();

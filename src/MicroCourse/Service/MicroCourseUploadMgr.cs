@@ -632,6 +632,9 @@ namespace MicroCourse.Service
                     }
                     Singleton<MicroCourseLog>.Instance.Debug("StartUpload:: 服务器上已存在该文件. VideoPath=" + item.VideoPath);
                     uploadOrUpdateResSuccessFul.Add(item);
+                    item.UploadedSize = fileSize;
+                    _processModelList.First(x => x.VideoPath.Equals(item.VideoPath)).Process = item.GetProcess();
+                    RemoveCompleteProcessModel();
                     continue;
                 }
                 var chunkedInfo = new ChunkedInfo
@@ -716,7 +719,11 @@ namespace MicroCourse.Service
                 return false;
             }
             //视频添加到微课
-            AddMiniCourse(tblUploadStatus.PublishId, result["resourceId"]?.ToString());
+            if (!AddMiniCourse(tblUploadStatus.PublishId, result["resourceId"]?.ToString()))
+            {
+                DoUploadAbnormalOrComplete();
+                return false;
+            }
             tblUploadStatus.IsSavedResource = true;
             UpdateDbData(tblUploadStatus);
 
