@@ -105,11 +105,11 @@ namespace MicroCourse
         //点击关闭按钮
         private void BtnClose_Click(object sender, RoutedEventArgs e)
         {
-            _taskbarClose = false;
             if (Frame.Content is SelectPage)
             {
                 if (MessageBox.Show(this, "此时退出，将无法把视频上传至云端，是否确定？", "退出", MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.Cancel) == MessageBoxResult.OK)
                 {
+                    _taskbarClose = false;
                     Close();
                     CloseProcessWindow?.Invoke();
                     SelectModelList?.Clear();
@@ -117,6 +117,7 @@ namespace MicroCourse
             }
             else
             {
+                _taskbarClose = false;
                 Close();
                 CloseProcessWindow?.Invoke();
                 SelectModelList?.Clear();
