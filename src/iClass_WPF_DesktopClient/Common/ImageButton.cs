@@ -29,15 +29,16 @@ namespace MicroCourse.Common
         public bool IsChecked
         {
             get => (bool)GetValue(IsCheckedProperty);
-            set
-            {
-                SetValue(IsCheckedProperty, value);
-                CheckedVisibility = value ? Visibility.Visible : Visibility.Hidden;
-            }
+            set => SetValue(IsCheckedProperty, value);
         }
 
         public static readonly DependencyProperty IsCheckedProperty =
-            DependencyProperty.Register("IsChecked", typeof(bool), typeof(ImageButton), new PropertyMetadata(false));
+            DependencyProperty.Register("IsChecked", typeof(bool), typeof(ImageButton), new PropertyMetadata(false, (d, e) =>
+            {
+                var imageButton = (ImageButton)d;
+                imageButton.CheckedVisibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Hidden;
+                imageButton.UnCheckedVisibility = (bool)e.NewValue ? Visibility.Hidden : Visibility.Visible;
+            }));
 
         public Visibility CheckedVisibility
         {
