@@ -9,9 +9,9 @@ namespace MicroCourse.Common
     /// Define Value Converter.  int convert to background color
     /// </summary>  
     [ValueConversion(typeof(int), typeof(Brush))]
-    public partial class BackgroundConverter : IValueConverter
+    public class BackgroundConverter : IValueConverter
     {
-        public System.Object Convert(System.Object value, Type targetType, System.Object parameter, CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value != null)
             {
@@ -23,7 +23,7 @@ namespace MicroCourse.Common
             return Brushes.White;
         }
 
-        public System.Object ConvertBack(System.Object value, Type targetType, System.Object parameter, CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
         }
