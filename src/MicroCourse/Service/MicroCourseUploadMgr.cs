@@ -64,7 +64,7 @@ namespace MicroCourse.Service
             try
             {
                 using HttpClient httpClient = new HttpClient { Timeout = new TimeSpan(0, 3, 0) };
-                string url = Config.Instance.AppSettings.Host.UploadHost + "/api/micro-course/teacher/jwt/getByUserId?userId=" + _userId;
+                string url = Config.Instance.AppSettings.Host.UploadHost + Global.API_GETBYUSERID + "?userId=" + _userId;
                 string resultStr = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
                 Singleton<MicroCourseLog>.Instance.Debug("GetJwtByUserId:: 接口返回参数：\r\n" + resultStr);
 
@@ -112,7 +112,7 @@ namespace MicroCourse.Service
             {
                 using HttpClient httpClient = new HttpClient { Timeout = new TimeSpan(0, 3, 0) };
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(Token);
-                string url = $"{Config.Instance.AppSettings.Host.UploadHost}/res-file/getChunkedFileSize" +
+                string url = $"{Config.Instance.AppSettings.Host.UploadHost}{Global.API_GETCHUNKEDFILESIZE}" +
                              $"?md5={md5}&&fileSize={fileSize}";
                 Singleton<MicroCourseLog>.Instance.Debug("GetChunkedFileSize:: url=" + url);
                 string resultStr = httpClient.PostAsync(url, null).Result.Content.ReadAsStringAsync().Result;
@@ -159,7 +159,7 @@ namespace MicroCourse.Service
                 httpClient.DefaultRequestHeaders.Range = new RangeHeaderValue(chunkedInfo.From, chunkedInfo.To);
 
                 string url = $"?fileName={chunkedInfo.FileName}&&fileSize={chunkedInfo.FileSize}&&md5={chunkedInfo.Md5}";
-                url = $"{Config.Instance.AppSettings.Host.UploadHost}/res-file/uploadResume/tch/tchVideo{url}";
+                url = $"{Config.Instance.AppSettings.Host.UploadHost}{Global.API_UPLOADRESUME}{url}";
                 Singleton<MicroCourseLog>.Instance.Debug("UploadChunked:: url=" + url);
 
                 using MultipartFormDataContent formContent = new MultipartFormDataContent();
@@ -215,7 +215,7 @@ namespace MicroCourse.Service
                 using HttpClient httpClient = new HttpClient { Timeout = new TimeSpan(0, 3, 0) };
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(Token);
 
-                string url = Config.Instance.AppSettings.Host.UploadHost + "/api/resource/teachresource/saveOrUpdateResource";
+                string url = Config.Instance.AppSettings.Host.UploadHost + Global.API_SAVEORUPDATERESOURCE;
                 Singleton<MicroCourseLog>.Instance.Debug("SaveOrUpdateResource:: url=" + url);
 
                 using var byteContent = new ByteArrayContent(System.Text.UTF8Encoding.UTF8.GetBytes(jsonData));
@@ -261,7 +261,7 @@ namespace MicroCourse.Service
                 using HttpClient httpClient = new HttpClient { Timeout = new TimeSpan(0, 3, 0) };
                 httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(Token);
 
-                var url = Config.Instance.AppSettings.Host.UploadHost + $"/api/record/resource/iclass/addMiniCourse?publishId={publishId}&resourceId={resourceId}";
+                var url = Config.Instance.AppSettings.Host.UploadHost + Global.API_ADDMINICOURSE + $"?publishId={publishId}&resourceId={resourceId}";
                 Singleton<MicroCourseLog>.Instance.Debug("AddMiniCourse:: url=" + url);
                 string resultStr = httpClient.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
                 Singleton<MicroCourseLog>.Instance.Debug("AddMiniCourse:: 接口返回参数：\r\n" + resultStr);
@@ -337,7 +337,7 @@ namespace MicroCourse.Service
         #region 微课数据操作
         private void DeleteConf()
         {
-            var dataFile = Path.Combine(Global.MicroVideoConfPath, "data.json");
+            var dataFile = Path.Combine(Global.MicroVideoConfPath, Global.VIDEO_CONF);
             if (File.Exists(dataFile))
             {
                 try
@@ -943,7 +943,7 @@ namespace MicroCourse.Service
                     //程序刚运行的时候需要初始化数据
                     this.InitData();
 
-                    var dataFile = Path.Combine(Global.MicroVideoConfPath, "data.json");
+                    var dataFile = Path.Combine(Global.MicroVideoConfPath, Global.VIDEO_CONF);
                     if (!File.Exists(dataFile))
                     {
                         this.DoCachedUplaod(isShowUI);
