@@ -218,7 +218,7 @@ namespace MicroCourse.Service
                 string url = Config.Instance.AppSettings.Host.UploadHost + Global.API_SAVEORUPDATERESOURCE;
                 Singleton<MicroCourseLog>.Instance.Debug("SaveOrUpdateResource:: url=" + url);
 
-                using var byteContent = new ByteArrayContent(System.Text.UTF8Encoding.UTF8.GetBytes(jsonData));
+                using var byteContent = new ByteArrayContent(Encoding.UTF8.GetBytes(jsonData));
                 byteContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
                 string resultStr = httpClient.PostAsync(url, byteContent).Result.Content.ReadAsStringAsync().Result;
@@ -322,7 +322,7 @@ namespace MicroCourse.Service
         private byte[] GetFileData(string filePath, long startPosition, int length)
         {
             byte[] retData;
-            using (var fs = new FileStream(filePath, System.IO.FileMode.Open, FileAccess.Read))
+            using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 retData = new byte[length];
                 fs.Seek(startPosition, SeekOrigin.Begin);
@@ -354,7 +354,7 @@ namespace MicroCourse.Service
 
         private void DeleteConfFolder()
         {
-            string folderPath = Path.Combine(Global.MicroVideoConfPath);
+            string folderPath = Global.MicroVideoConfPath;
             if (Directory.Exists(folderPath))
             {
                 try
@@ -552,7 +552,7 @@ namespace MicroCourse.Service
                                 PublishId = microCourseViewModel.PublishId,
                                 FileName = Path.GetFileName(microCourseViewModel.VideoPath),
                                 FileSize = new FileInfo(microCourseViewModel.VideoPath).Length,
-                                Md5 = Md5Helper.GetStreamMd5(System.IO.File.OpenRead(microCourseViewModel.VideoPath)),
+                                Md5 = Md5Helper.GetStreamMd5(File.OpenRead(microCourseViewModel.VideoPath)),
                                 Name = Path.GetFileNameWithoutExtension(microCourseViewModel.VideoPath),
                                 OrgId = microCourseViewModel.OrgId,
                                 CoverPath = microCourseViewModel.Cover,
@@ -741,7 +741,6 @@ namespace MicroCourse.Service
         {
             try
             {
-                var processCount = _processModelList.Count;
                 this.DeleteConf();
                 UploadStatusChanged?.Invoke(true);
             }
@@ -788,9 +787,9 @@ namespace MicroCourse.Service
         {
             try
             {
-                if (System.IO.File.Exists(filePath))
+                if (File.Exists(filePath))
                 {
-                    System.IO.File.Delete(filePath);
+                    File.Delete(filePath);
                 }
             }
             catch (Exception ex)
@@ -956,7 +955,7 @@ namespace MicroCourse.Service
                     {
                         try
                         {
-                            jsonData = System.IO.File.ReadAllText(dataFile, Encoding.Default);
+                            jsonData = File.ReadAllText(dataFile, Encoding.Default);
                             _microVideoInfo = JsonConvert.DeserializeObject<MicroCourseInfo>(jsonData);
                         }
                         catch (Exception ex)
