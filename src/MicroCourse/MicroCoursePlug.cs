@@ -75,7 +75,7 @@ namespace MicroCourse
                             _microCourseUploadMgr.StopUpload();
                         });
                     }
-                    else if (message == PC.Plugins.Utils.MonitorStatus.Tick)
+                    else if (message == MonitorStatus.Tick)
                     {
                         _microCourseUploadMgr.CheckMicroCourse(false);
                     }
@@ -88,10 +88,10 @@ namespace MicroCourse
             }
         }
         
-        private void UploadStatusChanged(bool obj)
+        private void UploadStatusChanged(bool isUploading)
         {
-            Singleton<MicroCourseLog>.Instance.Debug("MicroCoursePlug::UploadStatusChanged 微课上传结果: "+obj.ToString());
-            RunningInfo.ExtInfo = obj.ToString();
+            Singleton<MicroCourseLog>.Instance.Debug("MicroCoursePlug::UploadStatusChanged 微课上传结果: "+isUploading.ToString());
+            RunningInfo.ExtInfo = isUploading.ToString();
         }
 
         private void DelayStartItems()
