@@ -22,11 +22,11 @@ namespace MicroCourse
         {
             InitializeComponent();
 
-            this.Loaded += CleaningWindow_Loaded;
+            this.Loaded += MainWindow_Loaded;
             this.RegisterDragMove();
         }
 
-        private void CleaningWindow_Loaded(object sender, RoutedEventArgs e)
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             if (SelectModelList != null && SelectModelList.Count > 0)
             {
@@ -47,9 +47,9 @@ namespace MicroCourse
             BtnClose_Click(null, null);
         }
 
-        private void SelectPage_StartUpload(List<MicroCourseViewModel> obj)
+        private void SelectPage_StartUpload(List<MicroCourseViewModel> selectedModelList)
         {
-            if (obj!=null && obj.Count > 0)
+            if (selectedModelList!=null && selectedModelList.Count > 0)
             {
                 if (ProcessModelList==null)
                 {
@@ -57,13 +57,13 @@ namespace MicroCourse
                 }
                 var index = ProcessModelList.Count;
 
-                foreach (var item in obj)
+                foreach (var item in selectedModelList)
                 {
                     item.Index = index;
                     index++;
                 }
 
-                ProcessModelList.AddRange(obj);
+                ProcessModelList.AddRange(selectedModelList);
 
                 if (CachedProcessModelList != null && CachedProcessModelList.Count>0)
                 {
