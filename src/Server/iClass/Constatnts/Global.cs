@@ -388,8 +388,8 @@ namespace MicroCourse.Common
         #endregion
     }
 
-    #region 未知工具类
-    [AttributeUsageAttribute(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter, AllowMultiple = true)]
+    #region 代码注解特性
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter, AllowMultiple = true)]
     public sealed class ValueProviderAttribute : Attribute
     {
         public ValueProviderAttribute([NotNull] string name)
@@ -454,5 +454,5 @@ namespace MicroCourse.Common
     public sealed class PureAttribute : Attribute
     {
     }
-    #endregion 未知工具类
+    #endregion 代码注解特性
 }
